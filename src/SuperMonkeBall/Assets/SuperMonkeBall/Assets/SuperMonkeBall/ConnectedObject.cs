@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class ConnectedObject : MonoBehaviour
+{
+    public abstract void DoThing();
+}
