@@ -30,6 +30,7 @@ public record struct Vector3(float x, float y, float z)
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static Vector3 ClampMagnitude(Vector3 vector, float maxLength) => vector.magnitude > maxLength ? vector.normalized * maxLength : vector;
+    public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }
 
 public record struct Color(float r, float g, float b)
