@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -21,6 +22,9 @@ public static class Scenes
         SceneManager.buildList.Add(("Menu", Menu));
         SceneManager.buildList.Add(("Level 1", Level));
         SceneManager.buildList.Add(("Level 2", Level));
+        SceneManager.buildList.Add(("Highscores", () => { }));
+        SceneManager.buildList.Add(("Highscores Level 1", () => { }));
+        SceneManager.buildList.Add(("Highscores Level 2", () => { }));
     }
 
     public static void Load(string scene)
@@ -54,7 +58,7 @@ public static class Scenes
     private static void Menu()
     {
         var music = New("GameController").AddComponent<AudioSource>();
-        music.clip = new AudioClip { name = "menu music", length = 60 };
+        music.clip = Clip("menu music", 60);
         music.loop = true;
         music.Play();
         music.gameObject.AddComponent<GameController>();
@@ -71,21 +75,85 @@ public static class Scenes
         New("Volume slider", audioOption).AddComponent<Slider>().onValueChanged.AddListener(audioOption.ChangeVolume);
     }
 
+    public static GameObject Named(string name)
+    {
+        return UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None).First(t => t.gameObject.name == name).gameObject;
+    }
+
+    // A physics contact goes to both objects, each told of the other.
+    public static void Contact(string message, GameObject a, GameObject b)
+    {
+        bool trigger = message.StartsWith("OnTrigger");
+        a.SendMessage(message, trigger ? b.GetComponent<Collider>() : new Collision { gameObject = b });
+        b.SendMessage(message, trigger ? a.GetComponent<Collider>() : new Collision { gameObject = a });
+    }
+
     private static void Level()
     {
         New("Main Camera").AddComponent<Camera>();
+        New("Fix coyote").AddComponent<FixCoyote>();
+        var ground = New("Ground").AddComponent<Coyote>();
+        ground.transform.localScale = new Vector3(10, 1, 40);
+        ground.coyoteTime = 0.25f;
+        ground.groundShrink = 0.2f;
+        Box("Ground box", Vector3.zero, "Ground", ground);
+        Box("Coyote box", Vector3.zero, "Coyote", ground);
 
-        var ball = New("Ball").AddComponent<BallController>();
-        ball.gameObject.tag = "Player";
-        ball.gameObject.AddComponent<Rigidbody>();
-        ball.gameObject.AddComponent<MeshRenderer>();
-        ball.gameObject.AddComponent<AudioSource>().loop = true;
-        Set(ball, "levelMusic", new AudioClip { name = "level music", length = 60 });
+        var player = New("Ball");
+        player.tag = "Player";
+        player.AddComponent<Collider>();
+        player.AddComponent<Rigidbody>();
+        player.AddComponent<MeshRenderer>();
+        player.AddComponent<AudioSource>().loop = true;
+        var ball = player.AddComponent<BallController>();
+        Set(ball, "levelMusic", Clip("level music", 60));
         Set(ball, "cameraOffset", new Vector3(0, 3, -6));
         Set(ball, "collectibleCounter", Text("Counter", ball));
         Set(ball, "collectMoreText", Text("Message", ball));
         Set(ball, "stopWatchTime", Text("Stopwatch", ball));
-        Set(ball, "highscoreTime", Text("PB", ball));
+        Set(ball, "highscoreTime", Text("Best time", ball));
+        Set(ball, "drag", 2f);
+        Set(ball, "finishClip", Clip("finish", 2));
+        Set(ball, "collectMoreClip", Clip("collect more"));
+        Set(ball, "deathClip", Clip("death"));
+        Set(ball, "jumpClip", Clip("jump"));
+        New("Dust").AddComponent<ParticleSystem>().gameObject.AddComponent<DustSpawner>();
+
+        Banana("Banana 1", new Vector3(0, 0, 5));
+        var door = Box("Door", new Vector3(0, 0, 10)).AddComponent<Door>();
+        Set(door, "speed", 5f);
+        var hidden = Banana("Banana 2", new Vector3(0, 0, 12));
+        hidden.SetActive(false);
+        var button = Box("Switch", new Vector3(3, 0, 8)).AddComponent<Switch>();
+        button.gameObject.AddComponent<MeshRenderer>().material = new Material { name = "switch" };
+        button.gameObject.AddComponent<AudioSource>().clip = Clip("click");
+        Set(button, "connectedObjects", new[] { door.gameObject, hidden });
+        var floor = Box("Moving floor", new Vector3(1, 0, 20)).AddComponent<MovingFloor>();
+        Set(floor, "startPoint", new Vector3(0, 0, 15));
+        Set(floor, "endPoint", new Vector3(0, 0, 25));
+        Set(floor, "speed", 2f);
+        Box("Finish", new Vector3(0, 0, 30), "Finish");
+        Banana("Banana 3", new Vector3(3, 0, 33));
+        Box("Death plane", new Vector3(0, -10, 0), "DeathPlane");
+    }
+
+    private static GameObject Banana(string name, Vector3 position)
+    {
+        var banana = Box(name, position, "Collectible");
+        banana.AddComponent<MeshRenderer>();
+        banana.AddComponent<ParticleSystem>();
+        banana.AddComponent<AudioSource>().clip = Clip("pick up");
+        Set(banana.AddComponent<Collectible>(), "rotationSpeed", 90f);
+        return banana;
+    }
+
+    private static GameObject Box(string name, Vector3 position, string tag = "Untagged", Component parent = null)
+    {
+        var box = New(name, parent);
+        box.tag = tag;
+        box.transform.position = position;
+        box.AddComponent<BoxCollider>();
+        return box;
     }
 
     private static GameObject New(string name, Component parent = null)
@@ -94,6 +162,8 @@ public static class Scenes
         gameObject.transform.SetParent(parent?.transform);
         return gameObject;
     }
+
+    private static AudioClip Clip(string name, float length = 1) => new() { name = name, length = length };
 
     private static TextMeshProUGUI Text(string name, Component parent) => New(name, parent).AddComponent<TextMeshProUGUI>();
 

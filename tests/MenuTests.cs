@@ -1,9 +1,9 @@
-using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -17,11 +17,6 @@ public abstract class World
     }
 
     protected static T Find<T>() where T : Object => Object.FindFirstObjectByType<T>();
-
-    protected static GameObject Named(string name)
-    {
-        return Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None).First(t => t.gameObject.name == name).gameObject;
-    }
 
     protected static string Text(string name) => Named(name).GetComponent<TextMeshProUGUI>().text;
 }
@@ -58,7 +53,7 @@ public class MenuTests : World
             Engine.Frame(2);
             Assert.Equal(level, Find<GameController>().level);
             Assert.Equal($"Level {level}", SceneManager.GetActiveScene().name);
-            Assert.Equal(bestTime, Text("PB"));
+            Assert.Equal(bestTime, Text("Best time"));
         }
     }
 
