@@ -73,8 +73,6 @@ void Steer(Vector3 direction)
     Engine.Frame();
 }
 
-void Touch(string name, string contact = "OnTriggerEnter") => Contact(contact, ball, Named(name));
-
 void Say(string action)
 {
     System.Console.WriteLine($"> {action}: ball at {ball.transform.position}");

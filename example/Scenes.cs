@@ -80,12 +80,14 @@ public static class Scenes
         return UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None).First(t => t.gameObject.name == name).gameObject;
     }
 
-    // A physics contact goes to both objects, each told of the other.
-    public static void Contact(string message, GameObject a, GameObject b)
+    // A physics contact of the ball with the named object goes to both, each told of the other.
+    public static void Touch(string name, string message = "OnTriggerEnter")
     {
+        var ball = UnityEngine.Object.FindFirstObjectByType<BallController>().gameObject;
+        var other = Named(name);
         bool trigger = message.StartsWith("OnTrigger");
-        a.SendMessage(message, trigger ? b.GetComponent<Collider>() : new Collision { gameObject = b });
-        b.SendMessage(message, trigger ? a.GetComponent<Collider>() : new Collision { gameObject = a });
+        ball.SendMessage(message, trigger ? other.GetComponent<Collider>() : new Collision { gameObject = other });
+        other.SendMessage(message, trigger ? ball.GetComponent<Collider>() : new Collision { gameObject = ball });
     }
 
     private static void Level()

@@ -18,7 +18,6 @@ public class LevelTests : World
     private static AudioSource Audio => Ball.GetComponent<AudioSource>();
     private static string Active => SceneManager.GetActiveScene().name;
 
-    private static void Touch(string name, string message = "OnTriggerEnter") => Contact(message, Ball, Named(name));
     private static void Move(float x, float z) => Ball.SendMessage("OnMovement", new InputValue(new Vector2(x, z)));
 
     private static bool Jumps()
