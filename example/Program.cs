@@ -1,3 +1,4 @@
+using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
@@ -6,6 +7,7 @@ using static Scenes;
 
 // The start: plays one run as a player would, printing what the screen shows.
 Register();
+new HighscoreServer("http://localhost:5080/");
 Load("Menu");
 Show();
 
@@ -18,7 +20,6 @@ Show();
 menu.GoToLevel1();
 Engine.Frame(2);
 Show();
-System.Console.WriteLine($"  Ball skin: {Object.FindFirstObjectByType<MeshRenderer>().material.name}");
 
 var ball = Named("Ball");
 var rb = ball.GetComponent<Rigidbody>();
@@ -32,33 +33,29 @@ rb.velocity = Vector3.zero;
 Touch("Ground box");
 RollTo("Switch");
 RollTo("Banana 2");
-System.Console.WriteLine($"  Door: {Named("Door").transform.position}");
-RollTo("Moving floor", "OnCollisionEnter");
-Engine.Frame(50);
-Say($"ride the moving floor to {Named("Moving floor").transform.position}");
-Touch("Moving floor", "OnCollisionExit");
-RollTo("Finish");
-Touch("Finish", "OnTriggerStay");
-Say("stay on the finish");
-Touch("Finish", "OnTriggerExit");
-Say("leave the finish");
 RollTo("Banana 3");
 RollTo("Finish");
 while (SceneManager.GetActiveScene().name == "Level 1")
 {
     Engine.Frame();
 }
+Engine.Frame();
+Show();
+Object.FindFirstObjectByType<TMP_InputField>().text = "Harambe";
+Object.FindFirstObjectByType<HighscoreController>().SaveHighscore();
+Engine.Frame(2);
+Show();
+Load("Highscores");
 Show();
 
-// Rolls the ball to the named object by movement input, touches it, then brakes.
-void RollTo(string name, string contact = "OnTriggerEnter")
+void RollTo(string name)
 {
     var target = Named(name).transform;
     while (Vector3.Distance(ball.transform.position, target.position) > 0.5f)
     {
         Steer(target.position - ball.transform.position);
     }
-    Touch(name, contact);
+    Touch(name);
     while (rb.velocity.magnitude > 0.2f)
     {
         Steer(-rb.velocity);
@@ -75,6 +72,6 @@ void Steer(Vector3 direction)
 
 void Say(string action)
 {
-    System.Console.WriteLine($"> {action}: ball at {ball.transform.position}");
+    System.Console.WriteLine($"> {action}");
     Show();
 }

@@ -14,6 +14,7 @@ public static class Scenes
     public static readonly Material leMonke = new() { name = "leMonke" };
     public static readonly Material harambe = new() { name = "harambe" };
     public static readonly AudioMixer mixer = new();
+    public static string server = "http://localhost:5080/api/highscores/supermonkeball";
     private static readonly Dictionary<Component, string> shown = new();
     private static string shownScene;
 
@@ -22,9 +23,9 @@ public static class Scenes
         SceneManager.buildList.Add(("Menu", Menu));
         SceneManager.buildList.Add(("Level 1", Level));
         SceneManager.buildList.Add(("Level 2", Level));
-        SceneManager.buildList.Add(("Highscores", () => { }));
-        SceneManager.buildList.Add(("Highscores Level 1", () => { }));
-        SceneManager.buildList.Add(("Highscores Level 2", () => { }));
+        SceneManager.buildList.Add(("Highscores", () => Highscores(0)));
+        SceneManager.buildList.Add(("Highscores Level 1", () => Highscores(1)));
+        SceneManager.buildList.Add(("Highscores Level 2", () => Highscores(2)));
     }
 
     public static void Load(string scene)
@@ -38,7 +39,6 @@ public static class Scenes
         if (shownScene != SceneManager.GetActiveScene().name)
         {
             shownScene = SceneManager.GetActiveScene().name;
-            shown.Clear();
             Console.WriteLine($"[{shownScene}]");
         }
         foreach (var component in UnityEngine.Object.FindObjectsByType<Component>(FindObjectsInactive.Include, FindObjectsSortMode.None))
@@ -49,9 +49,7 @@ public static class Scenes
                 Image => component.gameObject.activeInHierarchy ? "shown" : "hidden",
                 _ => null
             };
-            if (text == null || shown.TryGetValue(component, out var old) && old == text) continue;
-            shown[component] = text;
-            Console.WriteLine($"  {component.gameObject.name}: {text}");
+            if (text != null && shown.GetValueOrDefault(component) != text) Console.WriteLine($"  {component.gameObject.name}: {shown[component] = text}");
         }
     }
 
@@ -80,10 +78,9 @@ public static class Scenes
         return UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsInactive.Include, FindObjectsSortMode.None).First(t => t.gameObject.name == name).gameObject;
     }
 
-    // A physics contact of the ball with the named object goes to both, each told of the other.
     public static void Touch(string name, string message = "OnTriggerEnter")
     {
-        var ball = UnityEngine.Object.FindFirstObjectByType<BallController>().gameObject;
+        var ball = Named("Ball");
         var other = Named(name);
         bool trigger = message.StartsWith("OnTrigger");
         ball.SendMessage(message, trigger ? other.GetComponent<Collider>() : new Collision { gameObject = other });
@@ -137,6 +134,19 @@ public static class Scenes
         Box("Finish", new Vector3(0, 0, 30), "Finish");
         Banana("Banana 3", new Vector3(3, 0, 33));
         Box("Death plane", new Vector3(0, -10, 0), "DeathPlane");
+    }
+
+    private static void Highscores(int levelNum)
+    {
+        var highscores = New("Highscores").AddComponent<HighscoreController>();
+        Set(highscores, "levelNum", levelNum);
+        Set(highscores, "serverUrl", server);
+        foreach (var field in new[] { "namesLevel1", "scoresLevel1", "namesLevel2", "scoresLevel2", "scoreText", "errorTextfield" })
+        {
+            Set(highscores, field, Text(field, highscores));
+        }
+        Set(highscores, "nameInput", New("Name", highscores).AddComponent<TMP_InputField>());
+        Set(highscores, "saveHighscoreButton", New("Save", highscores).AddComponent<Button>());
     }
 
     private static GameObject Banana(string name, Vector3 position)

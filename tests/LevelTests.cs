@@ -100,6 +100,8 @@ public class LevelTests : World
         Ball.SendMessage("OnGodMode");
         FinishWithAllBananas();
         Assert.Equal(0, PlayerPrefs.GetFloat("Highscore1"));
+        Engine.Frame(110);
+        Assert.False(Find<UnityEngine.UI.Button>().interactable);
     }
 
     [Fact]

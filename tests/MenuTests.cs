@@ -7,7 +7,6 @@ using static Scenes;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts from a fresh world that holds the example's scenes.
 public abstract class World
 {
     protected World()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's math, time, prefs, JSON, physics, rendering and audio types that the game's scripts call.
+// Stand-in for Unity's math, time, prefs, JSON, physics, rendering and audio types.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -121,7 +121,6 @@ public class Collision
     public Transform transform => gameObject.transform;
 }
 
-// Forces gather until the physics step, as in the engine; there is no gravity and no collision detection.
 public class Rigidbody : Component
 {
     private Vector3 force;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's scenes, audio mixer, events, input, web request, UI and TextMeshPro types that the game's scripts call.
+// Stand-in for Unity's scenes, audio mixer, events, input, web request, UI and TextMeshPro.
 using System;
 using System.Collections.Generic;
 using System.Linq;

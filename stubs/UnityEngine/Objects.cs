@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's objects, frame loop and coroutines, so that the game's scripts run without Unity.
+// Stand-in for Unity's objects, frame loop and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -174,7 +174,6 @@ public class WaitWhile(Func<bool> predicate) : YieldInstruction
     internal override bool Done() => !predicate();
 }
 
-// The stand-in's own entry: the example and the tests play the frames with it.
 public static class Engine
 {
     public static void Reset()

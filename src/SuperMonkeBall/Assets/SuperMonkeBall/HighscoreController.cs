@@ -20,6 +20,7 @@ public class HighscoreController : MonoBehaviour
     [SerializeField] private TMP_InputField nameInput;
     [SerializeField] private TextMeshProUGUI errorTextfield;
     [SerializeField] private Button saveHighscoreButton;
+    [SerializeField] private string serverUrl = "https://highscores.games.example/api/highscores/supermonkeball";
 
     GameController gameController;
 
@@ -150,7 +151,7 @@ public class HighscoreController : MonoBehaviour
 
     IEnumerator APIRequest(string path, string json, Action<string, bool> callback)
     {
-        string url = $"https://highscores.games.example/api/highscores/supermonkeball{path}";
+        string url = $"{serverUrl}{path}";
         UnityWebRequest req;
         if (json == null)
         {
