@@ -27,7 +27,6 @@ public class HighscoreServer
             var context = await listener.GetContextAsync();
             var request = context.Request;
             var level = request.Url.Segments[^1];
-            object answer = "";
             if (request.HttpMethod == "PUT")
             {
                 var body = JsonDocument.Parse(request.InputStream).RootElement;
@@ -45,9 +44,9 @@ public class HighscoreServer
             else
             {
                 var levelScores = scores.Where(s => s.level == level).Select(s => s.data);
-                answer = new { highscores = levelScores.OrderBy(d => d.GetProperty("score").GetSingle()).Take(int.Parse(request.QueryString["limit"])) };
+                var answer = new { highscores = levelScores.OrderBy(d => d.GetProperty("score").GetSingle()).Take(int.Parse(request.QueryString["limit"])) };
+                context.Response.OutputStream.Write(JsonSerializer.SerializeToUtf8Bytes(answer));
             }
-            context.Response.OutputStream.Write(JsonSerializer.SerializeToUtf8Bytes(answer));
             context.Response.Close();
         }
     }
