@@ -2,5 +2,5 @@ using UnityEngine;
 
 public abstract class ConnectedObject : MonoBehaviour
 {
-    public abstract void DoThing();
+    public abstract void Activate();
 }

@@ -16,7 +16,7 @@ public class Door : ConnectedObject
         endPoint = startPoint + 5 * Vector3.right;
     }    
 
-    public override void DoThing()
+    public override void Activate()
     {
         activated = true;
     }

@@ -27,7 +27,7 @@ public class Switch : MonoBehaviour
         {
             if (obj.activeSelf)
             {
-                obj.GetComponent<ConnectedObject>().DoThing();
+                obj.GetComponent<ConnectedObject>().Activate();
             }
             else
             {
