@@ -70,7 +70,7 @@ public class BallController : MonoBehaviour
 
         collectedItems = 0;
         maxCollected = FindObjectsByType<Collectible>(FindObjectsInactive.Include, FindObjectsSortMode.None).Length;
-        collectibleCounter.text = $"Bananas: {0} / {maxCollected}";
+        collectibleCounter.text = $"Bananas: 0 / {maxCollected}";
 
         collectMoreText.text = "";
 
